@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+using SqlSugar;
+using CyraRia.Modles;
+
+namespace CyraRia.Manage
+{
+    public  class DbContext<T> where T : class, new()
+    {
+        public SqlSugarClient MDb;
+        public SimpleClient<T> CurrentDb { get { return new SimpleClient<T>(MDb); } }
+        /// <summary>
+        /// 打印sql
+        /// </summary>
+        private void OnExcuting(string sirect, SugarParameter[] paras)
+        {
+            Console.WriteLine(sirect + "\r\n" + MDb.Utilities.SerializeObject(paras.ToDictionary(it => it.ParameterName, it => it.Value)));
+            Console.WriteLine();
+        }
+    }
+
+
+}
