@@ -9,6 +9,11 @@ namespace CyraRia.Manage
     {
         public SqlSugarClient MDb;
         public SimpleClient<T> CurrentDb { get { return new SimpleClient<T>(MDb); } }
+        public DbContext()
+        {
+            MDb = new SqlSugarClient(new ConnectionConfig { ConnectionString = "Data Source=" + YunApi.Mdir + "CyraRia.db", DbType = DbType.Sqlite, IsAutoCloseConnection = true });
+            MDb.Aop.OnLogExecuting = OnExcuting;
+        }
         /// <summary>
         /// 打印sql
         /// </summary>
