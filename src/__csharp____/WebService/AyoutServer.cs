@@ -58,7 +58,7 @@ namespace CyraRia.WebService
         public override void OnGet(HttpRequest request, HttpResponse response)
         {
             var url = request.URL;
-            url = url.Replace("/", "\\").Replace("csharp", "").TrimStart('\\');
+            url = url.Replace('/', Path.DirectorySeparatorChar).Replace("csharp", "").TrimStart(Path.DirectorySeparatorChar);
             var _FilePath = Path.Combine(ServerRoot, url);
             var _path = Path.GetExtension(_FilePath);
 
@@ -66,7 +66,7 @@ namespace CyraRia.WebService
             {//文件
                 response = ServeFile(response, _FilePath);
             }
-            else if (Directory.Exists(_FilePath) && !File.Exists(_FilePath + "\\index.html"))
+            else if (Directory.Exists(_FilePath) && !File.Exists(Path.Combine(_FilePath, "index.html")))
             {//如果访问的是一个目录
                 _FilePath = Path.Combine(ServerRoot, _FilePath);
                 var _html = SetDirsJson(_FilePath, url);
@@ -162,13 +162,13 @@ namespace CyraRia.WebService
             {
                 string _key = string.Empty;
                 var _dir = Path.GetDirectoryName(p_path);
-                if (_dir.EndsWith("\\code"))
+                if (_dir.EndsWith(Path.DirectorySeparatorChar + "code"))
                 {
                     _key = "code";
                 }
                 else
                 {
-                    _key = Path.GetFileName(p_path).ToLower();
+                    _key = Path.GetFileNameWithoutExtension(p_path).ToLower();
                 }
 
                 string _html = string.Empty;

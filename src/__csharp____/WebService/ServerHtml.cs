@@ -441,7 +441,7 @@ namespace CyraRia.WebService
                 // 生成类文件
                 jsonClassGenerator.GenerateClasses();
 
-                if (File.Exists(jsonToCsharp.JsonPath + "\\" + jsonToCsharp.JsonClass + ".cs"))
+                if (File.Exists(Path.Combine(jsonToCsharp.JsonPath, jsonToCsharp.JsonClass + ".cs")))
                 {
                     strReq = "类 " + jsonToCsharp.JsonClass + " 生成成功";
                 }
