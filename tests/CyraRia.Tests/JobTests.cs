@@ -71,6 +71,7 @@ namespace CyraRia.Tests
             Assert.Contains("版本 1.0.0", await server.Get("/main.html"));
             Assert.Equal(HttpStatusCode.NotFound, (await server.Client.GetAsync(server.Url + "/missing.html")).StatusCode);
             Assert.Contains("\"nav4_json.html\"", await server.Get("/"));
+            Assert.Equal(HttpStatusCode.NotFound, (await server.Client.GetAsync(server.Url + "/.csharp./CyraRia.db")).StatusCode);
         }
 
         [Fact]

@@ -59,10 +59,17 @@ namespace CyraRia.WebService
         {
             var url = request.URL;
             url = url.Replace('/', Path.DirectorySeparatorChar).Replace("csharp", "").TrimStart(Path.DirectorySeparatorChar);
-            var _FilePath = Path.Combine(ServerRoot, url);
+            var _FilePath = Path.GetFullPath(Path.Combine(ServerRoot, url));
             var _path = Path.GetExtension(_FilePath);
+            var _root = Path.GetFullPath(ServerRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
-            if (_path != "")
+            if (!(_FilePath + Path.DirectorySeparatorChar).StartsWith(_root))
+            {//不在网站目录内
+                response.SetContent("文件不存在", null);
+                response.StatusCode = "404";
+                response.Content_Type = "text/html";
+            }
+            else if (_path != "")
             {//文件
                 response = ServeFile(response, _FilePath);
             }
