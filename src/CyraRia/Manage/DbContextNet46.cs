@@ -17,9 +17,9 @@ namespace CyraRia.Manage
         /// <summary>
         /// 打印sql
         /// </summary>
-        private void OnExcuting(string sirect, SugarParameter[] paras)
+        private void OnExcuting(string sql, SugarParameter[] paras)
         {
-            Console.WriteLine(sirect + "\r\n" + MDb.Utilities.SerializeObject(paras.ToDictionary(it => it.ParameterName, it => it.Value)));
+            Console.WriteLine(sql + "\r\n" + MDb.Utilities.SerializeObject(paras.ToDictionary(it => it.ParameterName, it => it.Value)));
             Console.WriteLine();
         }
     }
