@@ -52,14 +52,14 @@ namespace CyraRia.WebService
                     return strValue;
                 }
                 // 输出实体类Json日志
-                string strErr = JsonConvert.SerializeObject(makeCsharpJson);
+                string strLog = JsonConvert.SerializeObject(makeCsharpJson);
 
                 // Json日志目录
                 string strJsonPath = YunApi.Mayout + @"json.log";
                 if (!Directory.Exists(strJsonPath))
                     Directory.CreateDirectory(strJsonPath);
                 // 输出日志
-                File.WriteAllText(strJsonPath + @"\\json.log", strErr);
+                File.WriteAllText(strJsonPath + @"\\json.log", strLog);
 
 
                 // 请求类型(可取值：post, get, put, delete)
@@ -231,13 +231,13 @@ namespace CyraRia.WebService
                 return "";
             }
 
-            string strErr = JsonConvert.SerializeObject(makeCsharpJson);
+            string strLog = JsonConvert.SerializeObject(makeCsharpJson);
 
             string strCsharpPath = YunApi.Mayout + @"csharp.log";
             if (!Directory.Exists(strCsharpPath))
                 Directory.CreateDirectory(strCsharpPath);
 
-            File.WriteAllText(strCsharpPath + @"\\csharp.log", strErr);
+            File.WriteAllText(strCsharpPath + @"\\csharp.log", strLog);
 
             if (string.IsNullOrEmpty(makeCsharpJson.ReqMethod))
             {
@@ -351,7 +351,7 @@ namespace CyraRia.WebService
 
                         string right = JYKJ.StringHelp.StringHelper.GetRight(item, left + ":", true);
 
-                        headers.Add(left, right.Trim().Trim());
+                        headers.Add(left, right.Trim());
                     }
 
                 }
@@ -487,15 +487,15 @@ namespace CyraRia.WebService
                 if (string.IsNullOrEmpty(encryptModel.ReqEncoding))
                     return "";
 
-                Encoding eClone = null;
+                Encoding encoding = null;
 
                 if (encryptModel.ReqEncoding != "默认编码")
                 {
-                    eClone = Encoding.GetEncoding(encryptModel.ReqEncoding);
+                    encoding = Encoding.GetEncoding(encryptModel.ReqEncoding);
                 }
                 else
                 {
-                    eClone = Encoding.UTF8;
+                    encoding = Encoding.UTF8;
                 }
 
                 switch (encryptModel.ReqEncypt)
@@ -506,21 +506,21 @@ namespace CyraRia.WebService
                         strReq = Convert.ToBase64String(bytes);
                         break;
                     case "AES_ECB编码":
-                        strReq = CryptHelper.AESEncrypt(encryptModel.ReqText, encryptModel.EnPass, eClone);
+                        strReq = CryptHelper.AESEncrypt(encryptModel.ReqText, encryptModel.EnPass, encoding);
 
                         break;
 
                     case "AES_BASE64编码":
-                        strReq = CryptHelper.StringEncrypt(encryptModel.ReqText, encryptModel.EnPass, eClone);
+                        strReq = CryptHelper.StringEncrypt(encryptModel.ReqText, encryptModel.EnPass, encoding);
                         break;   
                     
                     case "BASE64编码":
-                        strReq = CryptHelper.Base64Encrypt(encryptModel.ReqText, eClone);
+                        strReq = CryptHelper.Base64Encrypt(encryptModel.ReqText, encoding);
                         break;   
 
                     case "MD5编码":
 
-                        strReq = CryptHelper.MD5(eClone.GetBytes(encryptModel.ReqText));
+                        strReq = CryptHelper.MD5(encoding.GetBytes(encryptModel.ReqText));
                         
                         break;
 
@@ -564,34 +564,34 @@ namespace CyraRia.WebService
                 if (string.IsNullOrEmpty(encryptModel.ReqEncoding))
                     return "";
 
-                Encoding eClone = null;
+                Encoding encoding = null;
 
                 if (encryptModel.ReqEncoding != "默认编码")
                 {
-                    eClone = Encoding.GetEncoding(encryptModel.ReqEncoding);
+                    encoding = Encoding.GetEncoding(encryptModel.ReqEncoding);
                 }
                 else
                 {
-                    eClone = Encoding.UTF8;
+                    encoding = Encoding.UTF8;
                 }
 
                 switch (encryptModel.ReqEncypt)
                 {
                     case "DES_ECB编码":
-                        strReq = eClone.GetString(CryptHelper.DesDecrypt(Convert.FromBase64String(encryptModel.ReqText), encryptModel.EnPass, System.Security.Cryptography.CipherMode.ECB, System.Security.Cryptography.PaddingMode.PKCS7));
+                        strReq = encoding.GetString(CryptHelper.DesDecrypt(Convert.FromBase64String(encryptModel.ReqText), encryptModel.EnPass, System.Security.Cryptography.CipherMode.ECB, System.Security.Cryptography.PaddingMode.PKCS7));
 
                         break;
                     case "AES_ECB编码":
-                        strReq = CryptHelper.AESDecrypt(encryptModel.ReqText, encryptModel.EnPass, eClone);
+                        strReq = CryptHelper.AESDecrypt(encryptModel.ReqText, encryptModel.EnPass, encoding);
 
                         break;
 
                     case "AES_BASE64编码":
-                        strReq = CryptHelper.StringDecrypt(encryptModel.ReqText, encryptModel.EnPass, eClone);
+                        strReq = CryptHelper.StringDecrypt(encryptModel.ReqText, encryptModel.EnPass, encoding);
                         break;   
 
                     case "BASE64编码":
-                        strReq = CryptHelper.Base64Decrypt(encryptModel.ReqText, eClone);
+                        strReq = CryptHelper.Base64Decrypt(encryptModel.ReqText, encoding);
                         break;
 
                     case "MD5编码":
