@@ -141,10 +141,10 @@ namespace CyraRia.WebService
             return _end;
         }
 
-        private string SetDirsJson(string o, string _EndTagStr)
+        private string SetDirsJson(string p_dir, string p_url)
         {
             string[] _filePath;
-            if (_EndTagStr.Length < 2)
+            if (p_url.Length < 2)
             {
                 _filePath = new string[0];
             }
@@ -152,13 +152,13 @@ namespace CyraRia.WebService
             {
                 _filePath = new string[] { ".." };
             }
-            _filePath = _filePath.Concat(Directory.GetDirectories(o)).ToArray();
+            _filePath = _filePath.Concat(Directory.GetDirectories(p_dir)).ToArray();
             var _dirs = getAllDirs(_filePath);
-            var _files = getAllDirs(Directory.GetFiles(o));
+            var _files = getAllDirs(Directory.GetFiles(p_dir));
 
             StringBuilder sb = new StringBuilder();
-            sb.Append(string.Format("<h3>{0}</h3>", o));
-            sb.Append(string.Format("<p>{0}</p><p>{1}</p><p>{2}</p>", _EndTagStr, _files, _dirs));
+            sb.Append(string.Format("<h3>{0}</h3>", p_dir));
+            sb.Append(string.Format("<p>{0}</p><p>{1}</p><p>{2}</p>", p_url, _files, _dirs));
             return sb.ToString();
         }
 
