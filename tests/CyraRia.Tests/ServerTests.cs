@@ -56,11 +56,11 @@ namespace CyraRia.Tests
         }
     }
 
-    public class JobTests : IClassFixture<ServerFixture>
+    public class ServerTests : IClassFixture<ServerFixture>
     {
         private readonly ServerFixture server;
 
-        public JobTests(ServerFixture server)
+        public ServerTests(ServerFixture server)
         {
             this.server = server;
         }
