@@ -25,15 +25,15 @@ namespace CyraRia.Manage
 
             foreach (CodeLibModel Item in datalist)
             {
-                string href_bill = "<li>" + Resources.Group_hmtl.Replace("【info.title】", Item.Title)
+                string group_hmlt = "<li>" + Resources.Group_hmtl.Replace("【info.title】", Item.Title)
                                       .Replace("【li_more】", Resources.href_url_无数据)
                                 .Replace("【li_class】", Resources.Group_class)                                                                    //下面tr样式
                              .Replace("【submenu】", "")                                                                                               //是否设置成二级目录
                     ;
                 var childdata = CurrentDb.AsQueryable().Where(it => it.ParentId == Item.Id).ToList();
-                var ChildBet = new StringBuilder();
+                var ChildHmtl = new StringBuilder();
                 string ul_class = "submenu";
-                ChildBet.Append("<ul class=\"" + ul_class + "\">");
+                ChildHmtl.Append("<ul class=\"" + ul_class + "\">");
                 foreach (var childItem in childdata)
                 {
                     string navi = "givedlg_sys_config_@" + childItem.Id + "@";
@@ -43,8 +43,8 @@ namespace CyraRia.Manage
                                           .Replace("【li_class】", "")
                                           .Replace("【info.url】", url);
 
-                    byte[] FileMin = (System.Convert.FromBase64String(childItem.Context));
-                    string code = System.Text.Encoding.UTF8.GetString(FileMin).Trim();
+                    byte[] CodeBytes = System.Convert.FromBase64String(childItem.Context);
+                    string code = System.Text.Encoding.UTF8.GetString(CodeBytes).Trim();
                     string cache = "1";
                     if (!Directory.Exists(YunApi.Mayout + "\\cache"))
                     {
@@ -55,21 +55,20 @@ namespace CyraRia.Manage
                     if (string.IsNullOrEmpty(YunApi.Navi_index)) { YunApi.Navi_index = navi; }
 
                     child_hmlt = child_hmlt + "\r\n";
-                    ChildBet.Append(child_hmlt);
+                    ChildHmtl.Append(child_hmlt);
                 }
-                ChildBet.Append("</ul>");
-                RetHmtl.Append(href_bill + ChildBet.ToString() + "</li>");
+                ChildHmtl.Append("</ul>");
+                RetHmtl.Append(group_hmlt + ChildHmtl.ToString() + "</li>");
             }
-            string Return_Path = RetHmtl.ToString();
-            return Return_Path;
+            return RetHmtl.ToString();
         }
         public string GetCsharpCode(int id)
         {
             if (id <= 0) { return ""; }
             var info = CurrentDb.AsQueryable().InSingle(id);
             if (info == null) { return ""; }
-            byte[] FileMin = (System.Convert.FromBase64String(info.Context));
-            var RetHmtl = System.Text.Encoding.UTF8.GetString(FileMin).Trim();
+            byte[] CodeBytes = System.Convert.FromBase64String(info.Context);
+            var RetHmtl = System.Text.Encoding.UTF8.GetString(CodeBytes).Trim();
             return RetHmtl;
         }
     }  
