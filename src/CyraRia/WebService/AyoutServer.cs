@@ -60,7 +60,7 @@ namespace CyraRia.WebService
             var url = request.URL;
             url = url.Replace('/', Path.DirectorySeparatorChar).Replace("csharp", "").TrimStart(Path.DirectorySeparatorChar);
             var _FilePath = Path.GetFullPath(Path.Combine(ServerRoot, url));
-            var _path = Path.GetExtension(_FilePath);
+            var _ext = Path.GetExtension(_FilePath);
             var _root = Path.GetFullPath(ServerRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
             if (!(_FilePath + Path.DirectorySeparatorChar).StartsWith(_root))
@@ -69,7 +69,7 @@ namespace CyraRia.WebService
                 response.StatusCode = "404";
                 response.Content_Type = "text/html";
             }
-            else if (_path != "")
+            else if (_ext != "")
             {//文件
                 response = ServeFile(response, _FilePath);
             }
